@@ -173,7 +173,7 @@ public class Player : MonoBehaviour {
 			{
 				// The back button is ignored in a user-side endpoint node, and in tutorial mode
 				// except during the ExitNode phase.
-				if (!(logic.currentNode.isEndpoint && logic.currentNode.side == Side.User) && !(logic.tutorialMode && logic.phase != TutorialPhase.ExitNode))
+				if (!(logic.currentNode.isEndpoint && logic.currentNode.side == Side.Player) && !(logic.tutorialMode && logic.phase != TutorialPhase.ExitNode))
 				{
 					MoveBack();
 					movedBack = true;
@@ -196,7 +196,7 @@ public class Player : MonoBehaviour {
 							
 							SecProgram closestSecProg = null;
 							
-							GameObject[] secProgs = GameObject.FindGameObjectsWithTag("secprog");
+							secProgs = GameObject.FindGameObjectsWithTag("secprog");
 							// Only programs within 10000 grid units of the hit point can be
 							// picked.
 							float closestVal = 10000;
@@ -253,7 +253,7 @@ public class Player : MonoBehaviour {
 						{
 							if (noticedNodeScript != null && viruses > 0)
 							{
-								if (noticedNodeScript.side == Side.User)
+								if (noticedNodeScript.side == Side.Player)
 								{
 									// Spawns the virus 5 units along the camera's forward
 									// direction, measured from the world origin.
