@@ -144,7 +144,9 @@ public class JobTests
 	public void VirusSpreadsAlongLinksUntilProtectedNodes()
 	{
 		GameLogic logic = Play.TimeTrial();
-		Node start = Play.Easy();
+		// A node beside a firewalled one (so itself reprotected) and beside an unprotected one.
+		Node start = Play.Nodes().First(n => n.level == 1 && n.linkedNodes.Any(m => m.firewalled)
+			&& n.linkedNodes.Any(m => !m.firewalled && !m.reprotected));
 		logic.Do("wait 5");
 		logic.Capture(start);
 		logic.player.money = 10;
@@ -154,8 +156,10 @@ public class JobTests
 		for (int i = 0; i < reached.Count; i++)
 			reached.AddRange(reached[i].linkedNodes.Where(n => !n.firewalled && !n.reprotected && !reached.Contains(n)));
 		float money = logic.player.money + reached.Sum(n => n.bounty);
+		Assert.Contains(reached.SelectMany(n => n.linkedNodes), n => n.firewalled);
+		Assert.Contains(reached.SelectMany(n => n.linkedNodes), n => n.reprotected);
 
-		logic.Do("aim node " + Play.Index(start), "press UseVirus", "wait 20");
+		logic.Do("aim node " + Play.Index(start), "press UseVirus", "wait 6");
 		Assert.Equal(0, logic.player.viruses);
 		Assert.True(reached.Count > 1);
 		Assert.All(Play.Nodes(), n => Assert.Equal(reached.Contains(n) ? Side.Player : Side.Computer, n.side));
@@ -163,7 +167,7 @@ public class JobTests
 
 		// Each link carries a virus once: nothing goes on trying to capture.
 		reached.Last().bounty = 1;
-		logic.Do("wait 2");
+		logic.Do("wait 1");
 		Assert.Equal(money, logic.player.money, 3);
 	}
 
@@ -177,6 +181,8 @@ public class JobTests
 		logic.Enter(endpoint);
 		logic.Do("wait 4");
 		Assert.Equal(Vector3.one * 2.5f, logic.transitionTube.transform.localScale);
+		logic.Do("press Back");
+		Assert.Equal(GameState.InNode, GameLogic.state);
 
 		logic.Do("aim transitionTube", "press Forward", "wait 10.5");
 		Assert.Equal(2, logic.difficulty);
@@ -219,6 +225,8 @@ public class JobTests
 		Assert.Null(logic.currentNode);
 		logic.Enter(money);
 		Assert.Equal(TutorialPhase.HackEasyNode, logic.phase);
+		logic.Do("press Back");
+		Assert.Equal(GameState.InNode, GameLogic.state);
 		logic.Do("aim PuzzleDisplay", "press Forward");
 		Assert.Equal(TutorialPhase.HackedNode, logic.phase);
 		logic.Do("wait 12", "aim VirusOption/ButtonQuad", "press Forward");
