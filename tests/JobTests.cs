@@ -43,7 +43,7 @@ public class JobTests
 	{
 		GameLogic logic = Play.TimeTrial();
 		Node node = Play.Easy();
-		logic.Do("wait 5", "aim node " + Play.Index(node), "wait 1");
+		logic.Do("aim node " + Play.Index(node), "wait 1");
 		Assert.Equal("Security: " + node.totalSecurity, logic.player.statsText.shownText);
 		Assert.Equal("Hacks: 1", logic.player.playerHUDText.shownText);
 		Assert.Equal(0, logic.numNodesScanned);
@@ -57,7 +57,6 @@ public class JobTests
 	{
 		GameLogic logic = Play.TimeTrial();
 		Node node = Play.Easy();
-		logic.Do("wait 5");
 		logic.Enter(node);
 
 		Assert.Equal(GameState.InNode, GameLogic.state);
@@ -72,7 +71,6 @@ public class JobTests
 		GameLogic logic = Play.TimeTrial();
 		Node node = Play.Easy();
 		float bounty = node.bounty;
-		logic.Do("wait 5");
 		logic.Capture(node);
 
 		Assert.Equal(Side.Player, node.side);
@@ -86,7 +84,6 @@ public class JobTests
 	{
 		GameLogic logic = Play.TimeTrial();
 		Node node = Play.Nodes().First(n => n.level == 2 && !n.firewalled);
-		logic.Do("wait 5");
 		logic.Enter(node);
 		GameObject nearest = GameObject.FindGameObjectsWithTag("secprog")
 			.OrderBy(g => Vector3.Distance(g.transform.position, new Vector3(-10000, 0, 0))).First();
@@ -110,7 +107,6 @@ public class JobTests
 	public void PanelSellsHacksAndViruses()
 	{
 		GameLogic logic = Play.TimeTrial();
-		logic.Do("wait 5");
 		logic.Capture(Play.Easy());
 		logic.player.money = 20;
 		tk2dTextMesh note = logic.nodeUI.transform.Find("NewHackNote").GetComponent<tk2dTextMesh>();
@@ -129,7 +125,6 @@ public class JobTests
 	{
 		GameLogic logic = Play.TimeTrial();
 		Node node = Play.Easy();
-		logic.Do("wait 5");
 		logic.Enter(node);
 
 		logic.Do("press Back");
@@ -147,7 +142,6 @@ public class JobTests
 		// A node beside a firewalled one (so itself reprotected) and beside an unprotected one.
 		Node start = Play.Nodes().First(n => n.level == 1 && n.linkedNodes.Any(m => m.firewalled)
 			&& n.linkedNodes.Any(m => !m.firewalled && !m.reprotected));
-		logic.Do("wait 5");
 		logic.Capture(start);
 		logic.player.money = 10;
 		logic.Do("aim VirusOption/ButtonQuad", "press Forward", "wait 3", "press Back", "wait 4");
@@ -159,7 +153,9 @@ public class JobTests
 		Assert.Contains(reached.SelectMany(n => n.linkedNodes), n => n.firewalled);
 		Assert.Contains(reached.SelectMany(n => n.linkedNodes), n => n.reprotected);
 
-		logic.Do("aim node " + Play.Index(start), "press UseVirus", "wait 6");
+		logic.Do("aim node " + Play.Index(start), "wait 0.1");
+		Assert.Equal("Viruses: 1\nMoney: $" + logic.player.money.ToString("F1"), logic.player.playerHUDText.shownText);
+		logic.Do("press UseVirus", "wait 6");
 		Assert.Equal(0, logic.player.viruses);
 		Assert.True(reached.Count > 1);
 		Assert.All(Play.Nodes(), n => Assert.Equal(reached.Contains(n) ? Side.Player : Side.Computer, n.side));
@@ -176,7 +172,6 @@ public class JobTests
 	{
 		GameLogic logic = Play.TimeTrial();
 		Node endpoint = Play.Nodes().Single(n => n.level == 4);
-		logic.Do("wait 5");
 		endpoint.Capture();
 		logic.Enter(endpoint);
 		logic.Do("wait 4");

@@ -23,11 +23,11 @@ static class Play
 		return string.Concat(commands.Select(c => Program.Command(logic, c)));
 	}
 
-	/// <summary>A time trial from the menu, past its intro.</summary>
+	/// <summary>A time trial from the menu, past its intro and the nodes' growing in.</summary>
 	public static GameLogic TimeTrial(int seed = 1)
 	{
 		GameLogic logic = Start(seed);
-		logic.Do("aim TimeTrialOption", "press Forward", "wait 24");
+		logic.Do("aim TimeTrialOption", "press Forward", "wait 29");
 		return logic;
 	}
 

@@ -82,7 +82,6 @@ public class RuleTests
 		GameLogic logic = Play.TimeTrial();
 		Node node = Play.Easy();
 		float bounty = node.bounty;
-		logic.Do("wait 5");
 		logic.Enter(node);
 		logic.Do("aim PuzzleDisplay", "press Forward");
 		Malware malware = GameObject.FindGameObjectsWithTag("malware").Single().GetComponent<Malware>();
@@ -158,7 +157,6 @@ public class RuleTests
 	public void PanelCountInIsSkippedAndUnaffordableButtonsDoNothing()
 	{
 		GameLogic logic = Play.TimeTrial();
-		logic.Do("wait 5");
 		logic.Enter(Play.Easy());
 		logic.Do("aim PuzzleDisplay", "press Forward");
 		for (int i = 0; i < 1200 && !logic.nodeUI.interruptable; i++)
