@@ -283,6 +283,7 @@ public class JobTests
 		logic.Do("aim TimeTrialOption", "press Forward");
 		Assert.True(logic.player.MainCamera.GetComponent<Glow11.Glow11>().settings.innerStrength < 0.1f);
 		logic.Do("wait 3.1");
+		Assert.Equal(1.25f, logic.player.MainCamera.GetComponent<Glow11.Glow11>().settings.innerStrength);
 		Assert.Equal(1.25f, logic.player.OtherCamera.GetComponent<Glow11.Glow11>().settings.innerStrength);
 
 		logic.Do("wait 26");
