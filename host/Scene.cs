@@ -29,8 +29,11 @@ public static class Scene
 		Sound(virus, 1);
 		virus.AddComponent<Virus>();
 
+		// The panel comes before the player, so its Update sees a skip of the count-in first and
+		// blocks input before the player's Update would take Back as leaving.
+		NodeUI nodeUI = BuildNodeUI(hackProjectile, virus);
 		Player player = BuildPlayer(hackProjectile, virus);
-		NodeUI nodeUI = BuildNodeUI(player, hackProjectile, virus);
+		nodeUI.player = player;
 
 		GameObject display = Shown("PuzzleDisplay", null, 0, 0, 0);
 		display.AddComponent<Quad>();
@@ -120,7 +123,7 @@ public static class Scene
 		return player;
 	}
 
-	static NodeUI BuildNodeUI(Player player, GameObject hackProjectile, GameObject virus)
+	static NodeUI BuildNodeUI(GameObject hackProjectile, GameObject virus)
 	{
 		GameObject go = new GameObject("nodeUI");
 		tk2dTextMesh cpu = Text("CPUOption", go, -0.5f, -0.2f, 0);
@@ -140,7 +143,6 @@ public static class Scene
 		go.transform.position = new Vector3(0, -10000, 0);
 
 		NodeUI nodeUI = go.AddComponent<NodeUI>();
-		nodeUI.player = player;
 		nodeUI.FlavorTextText = flavorText;
 		nodeUI.HackProjectilePrefab = hackProjectile;
 		nodeUI.VirusPrefab = virus;

@@ -162,7 +162,8 @@ public class RuleTests
 		for (int i = 0; i < 1200 && !logic.nodeUI.interruptable; i++)
 			Engine.Frame();
 		Transform cpu = logic.nodeUI.transform.Find("CPUOption");
-		logic.Do("press Forward", "wait 1.6");
+		logic.Do("press Back", "wait 1.6");
+		Assert.Equal(GameState.InNode, GameLogic.state);
 		Assert.False(logic.nodeUI.interruptable);
 		Assert.True(cpu.localScale.x > 0);
 
