@@ -172,9 +172,10 @@ public class JobTests
 	{
 		GameLogic logic = Play.TimeTrial();
 		Node endpoint = Play.Nodes().Single(n => n.level == 4);
-		endpoint.Capture();
+		logic.player.hacks = 2;
 		logic.Enter(endpoint);
-		logic.Do("wait 4");
+		logic.Do("aim PuzzleDisplay", "press Forward", "wait 0.3", "press Forward", "wait 20");
+		Assert.Equal(Side.Player, endpoint.side);
 		Assert.Equal(Vector3.one * 2.5f, logic.transitionTube.transform.localScale);
 		logic.Do("press Back");
 		Assert.Equal(GameState.InNode, GameLogic.state);
@@ -195,9 +196,9 @@ public class JobTests
 		logic.difficulty = 3;
 		logic.Do("wait 29");
 		Node endpoint = Play.Nodes().Single(n => n.isEndpoint);
-		endpoint.Capture();
+		logic.player.hacks = 3;
 		logic.Enter(endpoint);
-		logic.Do("wait 10");
+		logic.Do("aim PuzzleDisplay", "press Forward", "wait 0.3", "press Forward", "wait 0.3", "press Forward", "wait 25");
 
 		Assert.True(logic.mainMenu.gameObject.activeSelf);
 		Assert.StartsWith("New record!\n0:", logic.mainMenu.Description.shownText);
