@@ -1,6 +1,8 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// Plays the game as the host does: the host's scene, the stand-in frame loop and the host's
@@ -14,13 +16,34 @@ static class Play
 		UnityEngine.Random.seed = seed;
 		GameLogic logic = Scene.Build();
 		Engine.Frame();
+		clock.Restart();
 		return logic;
 	}
 
-	/// <summary>Runs host commands, one per argument, and returns what they print.</summary>
+	static System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
+
+	/// <summary>
+	/// Runs host commands, one per argument, and returns what they print. Waits run in steps of
+	/// half a second, so a game that slows down for ever (a virus bouncing between nodes) fails
+	/// instead of hanging.
+	/// </summary>
 	public static string Do(this GameLogic logic, params string[] commands)
 	{
-		return string.Concat(commands.Select(c => Program.Command(logic, c)));
+		string output = "";
+		foreach (string command in commands)
+		{
+			float seconds = command.StartsWith("wait ") ? float.Parse(command.Substring(5), CultureInfo.InvariantCulture) : 0;
+			for (; seconds > 0.5f; seconds -= 0.5f)
+				Step(logic, "wait 0.5");
+			output += Step(logic, seconds > 0 ? "wait " + seconds.ToString(CultureInfo.InvariantCulture) : command);
+		}
+		return output;
+	}
+
+	static string Step(GameLogic logic, string command)
+	{
+		Assert.True(clock.Elapsed.TotalSeconds < 30, "the game has slowed down");
+		return Program.Command(logic, command);
 	}
 
 	/// <summary>A time trial from the menu, past its intro and the nodes' growing in.</summary>
