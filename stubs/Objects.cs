@@ -53,7 +53,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		internal readonly List<Component> components = new List<Component>();
 		internal bool active = true;
-		internal bool inScene;
 		readonly Transform _transform;
 
 		public GameObject(string name)

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public Collider collider;
 		/// <summary>For a box, where the ray crossed it, 0..1 across its local x and y.</summary>
 		public Vector2 textureCoord;
-		internal float distance;
 	}
 
 	public abstract class Collider : Component
@@ -201,7 +200,6 @@ namespace UnityEngine
 					best = t;
 					hitInfo.collider = c;
 					hitInfo.textureCoord = uv;
-					hitInfo.distance = t;
 				}
 			}
 			return hitInfo.collider != null;
