@@ -112,11 +112,7 @@ namespace UnityEngine
 		/// <summary>Calls the named method, public or private, on every script of the object.</summary>
 		public void SendMessage(string methodName, object value = null)
 		{
-			bool received = false;
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed)
-					received |= Engine.Call(c, methodName, value);
-			if (!received)
+			if (!Engine.Send(this, methodName, value))
 				Debug.Log("SendMessage " + methodName + " has no receiver on " + name);
 		}
 
