@@ -71,15 +71,8 @@ public static class Program
 	static void Aim(GameLogic logic, string what, int n, StringWriter output)
 	{
 		GameObject target = null;
-		GameObject[] tagged = new GameObject[0];
-		try
-		{
-			tagged = GameObject.FindGameObjectsWithTag(what);
-		}
-		catch (Exception)
-		{
-		}
-		if (tagged != null && tagged.Length > 0)
+		GameObject[] tagged = GameObject.FindGameObjectsWithTag(what);
+		if (tagged.Length > 0)
 		{
 			if (n >= 0 && n < tagged.Length)
 				target = tagged[n];
