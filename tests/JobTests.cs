@@ -261,6 +261,10 @@ public class JobTests
 		Assert.False(logic.paused);
 		Assert.True(logic.mainMenu.gameObject.activeSelf);
 		Assert.Empty(Play.Nodes());
+
+		logic.Do("wait 3", "aim TimeTrialOption", "press Forward", "wait 24");
+		Assert.True(logic.timer.running);
+		Assert.True(logic.timer.time < 2);
 	}
 
 	[Fact]

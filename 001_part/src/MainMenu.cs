@@ -27,12 +27,17 @@ public class MainMenu : MonoBehaviour
 			{
 				if (hit.collider.gameObject == TutorialOption)
 				{
+					// Either option starts a new run, whose clock starts from 0 when its level appears.
+					logic.timer.time = 0;
+					logic.timer.running = false;
 					logic.LoadTutorial();
 				}
 				else if (hit.collider.gameObject == TimeTrialOption)
 				{
 					// A finished run leaves difficulty at 3, so a new run starts again at 1.
 					logic.difficulty = 1;
+					logic.timer.time = 0;
+					logic.timer.running = false;
 					logic.LoadTimeTrial();
 				}
 			}
