@@ -37,7 +37,7 @@ namespace UnityEngine
 		[SerializeField] Material _sharedMaterial = new Material();
 		bool ownMaterial;
 
-		public Material sharedMaterial { get { return _sharedMaterial; } set { _sharedMaterial = value; } }
+		public Material sharedMaterial { get { return _sharedMaterial; } }
 
 		/// <summary>The renderer's own copy of its material, made on first use.</summary>
 		public Material material
@@ -50,11 +50,6 @@ namespace UnityEngine
 					ownMaterial = true;
 				}
 				return _sharedMaterial;
-			}
-			set
-			{
-				_sharedMaterial = value;
-				ownMaterial = true;
 			}
 		}
 	}

@@ -18,18 +18,14 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
-			GameObject clone = Engine.Clone(source, position, rotation);
-			if (original is Component)
-				return clone.GetComponent(original.GetType().Name);
-			return clone;
+			return Engine.Clone((GameObject)original, position, rotation);
 		}
 
 		/// <summary>Takes effect at the end of the current frame.</summary>
 		public static void Destroy(Object obj)
 		{
 			if (!IsNull(obj))
-				Engine.Destroy(obj);
+				Engine.Destroy((GameObject)obj);
 		}
 
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -148,7 +144,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
+		public override string name { get { return gameObject.name; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
@@ -156,7 +152,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public AudioSource audio { get { return gameObject.audio; } }
 		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
-		public Collider collider { get { return gameObject.collider; } }
 	}
 
 	public class Behaviour : Component

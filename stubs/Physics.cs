@@ -36,11 +36,8 @@ namespace UnityEngine
 
 		internal bool Overlaps(Collider other)
 		{
-			SphereCollider s = other as SphereCollider;
-			if (s != null)
-				return Vector3.Distance(Closest(s.transform.position), s.transform.position) < s.worldRadius;
-			Vector3 c = other.transform.position;
-			return Vector3.Distance(other.Closest(Closest(c)), Closest(c)) < 1e-4f;
+			SphereCollider s = (SphereCollider)other;
+			return Vector3.Distance(Closest(s.transform.position), s.transform.position) < s.worldRadius;
 		}
 	}
 
@@ -126,7 +123,7 @@ namespace UnityEngine
 			if (near > far || far <= 0)
 				return -1;
 			Vector3 hit = o + d * near;
-			textureCoord = new Vector2(h.x > 0 ? hit.x / (2 * h.x) + 0.5f : 0.5f, h.y > 0 ? hit.y / (2 * h.y) + 0.5f : 0.5f);
+			textureCoord = new Vector2(hit.x / (2 * h.x) + 0.5f, hit.y / (2 * h.y) + 0.5f);
 			return near;
 		}
 	}
