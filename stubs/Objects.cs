@@ -12,7 +12,6 @@ namespace UnityEngine
 		string _name;
 		// Set at the end of the frame in which Destroy was called; from then on the object equals null.
 		internal bool destroyed;
-		internal bool pendingDestroy;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 
@@ -49,6 +48,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		internal readonly List<Component> components = new List<Component>();
 		internal bool active = true;
+		internal bool pendingDestroy;
 		readonly Transform _transform;
 
 		public GameObject(string name)
