@@ -170,7 +170,7 @@ public class JobTests
 	[Fact]
 	public void TubeOfACapturedEndpointLeadsToTheNextLevel()
 	{
-		GameLogic logic = Play.TimeTrial();
+		GameLogic logic = Play.TimeTrial(1);
 		Node endpoint = Play.Nodes().Single(n => n.level == 4);
 		logic.player.hacks = 2;
 		logic.Enter(endpoint);
@@ -225,7 +225,9 @@ public class JobTests
 		Assert.Equal(GameState.InNode, GameLogic.state);
 		logic.Do("aim PuzzleDisplay", "press Forward");
 		Assert.Equal(TutorialPhase.HackedNode, logic.phase);
-		logic.Do("wait 12", "aim VirusOption/ButtonQuad", "press Forward");
+		logic.Do("wait 12");
+		Assert.Equal(2, logic.player.hacks);
+		logic.Do("aim VirusOption/ButtonQuad", "press Forward");
 		Assert.Equal(TutorialPhase.BuyHack, logic.phase);
 		logic.Do("aim CPUOption/ButtonQuad", "press Forward", "wait 5");
 		Assert.Equal(TutorialPhase.BuyVirus, logic.phase);

@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 static class Play
 {
-	public static GameLogic Start(int seed = 1)
+	public static GameLogic Start(int seed = 2)
 	{
 		System.Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
 		UnityEngine.Random.seed = seed;
@@ -47,7 +47,7 @@ static class Play
 	}
 
 	/// <summary>A time trial from the menu, past its intro and the nodes' growing in.</summary>
-	public static GameLogic TimeTrial(int seed = 1)
+	public static GameLogic TimeTrial(int seed = 2)
 	{
 		GameLogic logic = Start(seed);
 		logic.Do("aim TimeTrialOption", "press Forward", "wait 29");

@@ -8,7 +8,7 @@ public class RuleTests
 	[Fact]
 	public void PuzzlePlansStayInsideTheSquareAndNeverExceedTheAsk()
 	{
-		bool orbits = false, lines = false;
+		bool orbits = false, lines = false, outerRing = false;
 		for (int seed = 0; seed < 40; seed++)
 		{
 			UnityEngine.Random.seed = seed;
@@ -19,11 +19,12 @@ public class RuleTests
 			{
 				orbits |= !plan.lineVersion;
 				lines |= plan.lineVersion;
+				outerRing |= puzzle.laneRadii.Count > 1 && plan.radius == puzzle.laneRadii.Last();
 				foreach (Vector2 p in plan.lineVersion ? new[] { plan.startingPos, plan.endingPos } : new[] { plan.startingPos })
 					Assert.True(Mathf.Abs(p.x) <= 512 && Mathf.Abs(p.y) <= 512);
 			}
 		}
-		Assert.True(orbits && lines);
+		Assert.True(orbits && lines && outerRing);
 	}
 
 	[Fact]

@@ -671,7 +671,7 @@ public class GameLogic : MonoBehaviour
     void SpawnNodes(int level, int num, float distance, bool forceNeighbor, bool forceNotNeighbor)
     {
         // Cash stars use a running budget. It starts at 0 and loses 1 per spawned node, and when
-        // it reaches 0 or less that node becomes a money node and the budget gains
+        // it drops below 0 that node becomes a money node and the budget gains
         // cashStarConstant. With the constant at 10 for level 1, nodes 1, 11 and 21 get stars.
         // With 3 for level 3, nodes 1, 4 and 7 do.
         float cashChance = 2.0f / difficulty;
@@ -852,7 +852,7 @@ public class GameLogic : MonoBehaviour
 				
 				storedStarCash -= 1;
 				// Only levels below 4 can get a cash star.
-				if (storedStarCash <= 0 && level < 4)
+				if (storedStarCash < 0 && level < 4)
 				{
 					node.specialMoneyNode = true;
 					storedStarCash += cashStarConstant;

@@ -369,11 +369,11 @@ public class NodeUI : MonoBehaviour {
 	private void UpdateStats() {
 		Node node = logic.currentNode;
 
-		// hacksBefore is read and compared with no change to player.hacks in between, so
-		// addedNewHack is never set here.
+		// The node's compute reward is credited as whole hacks; addedNewHack tells that it gave one.
 		int hacksBefore = player.hacks;
 
 		Debug.Log("adding gflops");
+		player.hacks += (int)node.gflopsToGive;
 		node.gflopsToGive = 0;
 
 		if (player.hacks > hacksBefore) {

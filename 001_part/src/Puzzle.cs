@@ -92,8 +92,8 @@ public class Puzzle
 		for (int i = 0; i < 50; i++)
 		{
 			bool isValidPos = true;
-			// The int overload of Random.Range excludes its max, so the last lane is never chosen.
-			int randLane = UnityEngine.Random.Range(0, numLines - 1);
+			// The int overload of Random.Range excludes its max, so every lane can be chosen.
+			int randLane = UnityEngine.Random.Range(0, numLines);
 			if (randLane < 0)
 				Debug.Log("er: "+ numLines);
 			float lineRange = Vector2.Distance(lanePoints1[randLane], lanePoints2[randLane]);
@@ -183,7 +183,7 @@ public class Puzzle
 		for (int i = 0; i < 50; i++)
 		{
 			bool isValidPos = true;
-			int randLane = UnityEngine.Random.Range(0, numOrbits - 1);
+			int randLane = UnityEngine.Random.Range(0, numOrbits);
 			if (randLane < 0)
 				Debug.Log("er: "+ numOrbits);
 			// Converts 1.5 slot widths of arc on this ring into degrees, so inner rings need wider
@@ -246,7 +246,7 @@ public class Puzzle
 		{
 			if (secplans.Count > 1)
 			{
-				secplans.RemoveAt( UnityEngine.Random.Range(0, secplans.Count - 1));
+				secplans.RemoveAt( UnityEngine.Random.Range(0, secplans.Count));
 			}
 		}
 	}
