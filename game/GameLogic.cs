@@ -691,13 +691,13 @@ public class GameLogic : MonoBehaviour
             // This caps the placement attempts per node: 50 normally, 500 when avoiding
             // neighbours, and 5000 for level 4 and up. Running out skips that node without ending
             // the loop.
-            int timer = 50;
+            int attemptsLeft = 50;
 
             if (forceNotNeighbor)
-                timer = 500;
+                attemptsLeft = 500;
 
             if (level >= 4)
-                timer = 5000;
+                attemptsLeft = 5000;
 
             while (!foundSpot)
             {
@@ -766,8 +766,8 @@ public class GameLogic : MonoBehaviour
                     foundSpot = false;
 
                 // Break with a not spawned node in place if cannot find a spot in a resonable amount of time
-                timer--;
-                if (timer < 0)
+                attemptsLeft--;
+                if (attemptsLeft < 0)
                     break;
             }
 

@@ -52,7 +52,7 @@ public class Node : MonoBehaviour
 	{
 		iTween.Init (gameObject);
 		
-		logic = GameObject.Find ("GameLogic").GetComponent< GameLogic> ();
+		logic = GameObject.Find ("GameLogic").GetComponent<GameLogic> ();
 		outSphere = transform.Find ("OutSphere").gameObject;
 		inSphere = transform.Find ("InSphere").gameObject;
 		secSphere = transform.Find ("SecSphere").gameObject;

@@ -186,7 +186,7 @@ public class Player : MonoBehaviour {
 				RaycastHit hitNode;
 				if (Physics.Raycast(new Ray(pointer.transform.position, pointer.transform.forward), out hitNode))
 				{
-					if (GameLogic.state == GameState. InNode && Input.GetButtonDown ("Forward"))
+					if (GameLogic.state == GameState.InNode && Input.GetButtonDown ("Forward"))
 					{
 						if (currentHack < hacks && hitNode.collider.gameObject.name == "PuzzleDisplay" && !logic.resettingPuzzle)
 						{

@@ -34,7 +34,7 @@ public class Ring : GeometricPrimitive
 		float angle = 0f;
 		// Uses 6.28 rather than 2π, so the last generated angle stops slightly short of a full
 		// turn; the repeated first section closes the gap.
-		float angelStep = 6.28f / _segments;
+		float angleStep = 6.28f / _segments;
 		// Example: a radius of 10 and a thickness of 0.3 give an inner radius of 9.85 and an outer
 		// radius of 10.15.
 		float innerRadius = _radius - (_thickness / 2);
@@ -54,7 +54,7 @@ public class Ring : GeometricPrimitive
 			if (i == 0)
 				_sections[_segments] = section;
 
-			angle += angelStep;
+			angle += angleStep;
 		}
 
 		Vector3[] vertices = new Vector3[_sections.Length * 2];
