@@ -77,7 +77,7 @@ public class GameLogic : MonoBehaviour
         // The format is minutes, seconds and hundredths. For example, 1800 s gives "30:00.00" and
         // 75.456 s gives "1:15.45". Minutes come from TotalMinutes, so runs over an hour keep
         // counting up instead of wrapping.
-        TimeSpan bestTimeSpan = TimeSpan.FromSeconds((double)bestTime);
+        TimeSpan bestTimeSpan = TimeSpan.FromSeconds(bestTime);
         string bestTimeText = string.Format("{0}:{1:D2}.{2:D2}",
                                        (int)bestTimeSpan.TotalMinutes,
                                        bestTimeSpan.Seconds,
@@ -205,7 +205,7 @@ public class GameLogic : MonoBehaviour
         // The clock stops before its value is read, so the shown and stored times match.
         timer.running = false;
 
-        TimeSpan currentTimeSpan = TimeSpan.FromSeconds((double)timer.time);
+        TimeSpan currentTimeSpan = TimeSpan.FromSeconds(timer.time);
         string currentTimeText = string.Format("{0}:{1:D2}.{2:D2}",
                                (int)currentTimeSpan.TotalMinutes,
                                currentTimeSpan.Seconds,
@@ -873,7 +873,7 @@ public class GameLogic : MonoBehaviour
         GameObject[] nodes = GameObject.FindGameObjectsWithTag("node");
         int startingPoint = UnityEngine.Random.Range(1, nodes.Length);
 
-        int distBetweenSpecialCash = (int)(difficulty * 15);
+        int distBetweenSpecialCash = difficulty * 15;
 
         startingPoint %= distBetweenSpecialCash;
 

@@ -272,7 +272,7 @@ public class NodeUI : MonoBehaviour {
 				// Parenting the orb to the player makes it follow the player's fall in
 				// EndgameSequence; EndgameSequence2 unparents it again.
 				logic.dataOrb.transform.parent = player.transform;
-				iTween.MoveTo(logic.dataOrb.gameObject, iTween.Hash("position", ((node.transform.position +(Vector3)player.transform.position)/2), 
+				iTween.MoveTo(logic.dataOrb.gameObject, iTween.Hash("position", ((node.transform.position + player.transform.position)/2), 
 				                                                    "time", 1, "delay", delay, "oncomplete","EndgameSequence","oncompletetarget",gameObject));
 				// 14.5 s covers the one-second orb move, the 3.5 s wait and the 4 s fall in
 				// EndgameSequence before the reset.

@@ -9,7 +9,7 @@ public class QuickieNormalFlip : MonoBehaviour {
 		Mesh mesh = filter.mesh;
 		 // reverse triangle info
 	     int[] triangles = mesh.triangles;
-	     int faces = (int)(triangles.Length / 3);
+	     int faces = triangles.Length / 3;
 	     for (int i = 0; i < faces; i++) {
 	         int temp = triangles[i*3];
 	         triangles[i*3] = triangles[i*3 + 2];

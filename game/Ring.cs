@@ -67,7 +67,7 @@ public class Ring : GeometricPrimitive
 			RingSection sec = _sections[i];
 			// U advances from uvOffset.x to uvOffset.x + uvTiling.x across the sections. When
 			// dashed, U alternates between 0 and the tiled value instead.
-			float uvPos = (float)i / (float)_segments * uvTiling.x + uvOffset.x;
+			float uvPos = (float)i / _segments * uvTiling.x + uvOffset.x;
 			if(_isDashed)
 				uvPos = ( i % 2 != 0 ) ? uvTiling.x + uvOffset.x : 0;
 			Vector3 n = Vector3.forward;

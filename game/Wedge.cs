@@ -84,8 +84,8 @@ public class Wedge : GeometricPrimitive
         {
             // The lerp factor is i/Length, which never reaches 1, so U stops short of uvOffset.x +
             // uvTiling.x; the outer row is offset by one step of 1/Length.
-            _uv[i] = Vector2.Lerp( new Vector2( uvOffset.x, uvOffset.y ), new Vector2( uvOffset.x + uvTiling.x, uvOffset.y ), (float)i / (float)_uv.Length );
-            _uv[i + 1] = Vector2.Lerp( new Vector2( uvOffset.x, uvOffset.y + uvTiling.y ), new Vector2( uvOffset.x + uvTiling.x, uvOffset.y + uvTiling.y ), (float)( i + 1 ) / (float)_uv.Length );
+            _uv[i] = Vector2.Lerp( new Vector2( uvOffset.x, uvOffset.y ), new Vector2( uvOffset.x + uvTiling.x, uvOffset.y ), (float)i / _uv.Length );
+            _uv[i + 1] = Vector2.Lerp( new Vector2( uvOffset.x, uvOffset.y + uvTiling.y ), new Vector2( uvOffset.x + uvTiling.x, uvOffset.y + uvTiling.y ), (float)( i + 1 ) / _uv.Length );
         }
 	}
 
