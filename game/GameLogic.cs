@@ -674,8 +674,6 @@ public class GameLogic : MonoBehaviour
         // it drops below 0 that node becomes a money node and the budget gains
         // cashStarConstant. With the constant at 10 for level 1, nodes 1, 11 and 21 get stars.
         // With 3 for level 3, nodes 1, 4 and 7 do.
-        float cashChance = 2.0f / difficulty;
-        float cashCounter = cashChance;
         float cashStarConstant = 10 * level;
 
         if (level == 3)

@@ -378,7 +378,6 @@ public class Node : MonoBehaviour
 	{
 		// Runs once from Start and again whenever a linked node is captured, so reprotected is
 		// cleared and rebuilt from the current neighbours each time.
-		int oldsec = totalSecurity;
 		totalSecurity = security;
 		reprotected = false;
 		foreach (Node n in linkedNodes) {

@@ -110,7 +110,7 @@ public class NodeUI : MonoBehaviour {
 		BuildFlavorText ();
 
 		bool doHoverVirus = false;
-		bool doHoverCPU = false;;
+		bool doHoverCPU = false;
 
 
 		if (GameLogic.state == GameState.InNode) {

@@ -271,52 +271,48 @@ public class Puzzle
 			numIntersections += 1;
 		}
 		
-		Vector2 tl2 = new Vector2(-boundsRectSize, boundsRectSize);
 		Vector2 tr = new Vector2(boundsRectSize, boundsRectSize);
 		if (numIntersections == 0)
 		{
-			if (LineIntersection(p1,p2,tl2,tr, ref int1))
+			if (LineIntersection(p1,p2,tl,tr, ref int1))
 			{
 				numIntersections += 1;
 			}
 		}
 		else
 		{
-			if (LineIntersection(p1,p2,tl2,tr, ref int2))
+			if (LineIntersection(p1,p2,tl,tr, ref int2))
 			{
 				numIntersections += 1;
 			}
 		}
 		
-		Vector2 tr2 = new Vector2(boundsRectSize, boundsRectSize);
 		Vector2 br = new Vector2(boundsRectSize, -boundsRectSize);
 		if (numIntersections == 0)
 		{
-			if (LineIntersection(p1,p2,tr2,br, ref int1))
+			if (LineIntersection(p1,p2,tr,br, ref int1))
 			{
 				numIntersections += 1;
 			}
 		}
 		else
 		{
-			if (LineIntersection (p1, p2, tr2, br, ref int2))
+			if (LineIntersection (p1, p2, tr, br, ref int2))
 			{
 				numIntersections += 1;
 			}
 		}
 		
-		Vector2 bl2 = new Vector2(-boundsRectSize, -boundsRectSize);
-		Vector2 br2 = new Vector2(boundsRectSize, -boundsRectSize);
 		if (numIntersections == 0)
 		{
-			if (LineIntersection(p1, p2, bl2, br2, ref int1))
+			if (LineIntersection(p1, p2, bl, br, ref int1))
 			{
 				numIntersections += 1;
 			}
 		}
 		else
 		{
-			if (LineIntersection(p1, p2, bl2, br2, ref int2))
+			if (LineIntersection(p1, p2, bl, br, ref int2))
 			{
 				numIntersections += 1;
 			}

@@ -74,8 +74,8 @@ public class Wedge : GeometricPrimitive
 			float y = Mathf.Cos(angle);
 			// Sin is used for X and Cos for Y, so 0° points along +Y and angles increase clockwise
 			// when viewed facing +Z.
-			_vertices[i] = new Vector3(x * _innerRadius, y * _innerRadius, 0); ;
-			_vertices[i + 1] = new Vector3(x * _radius, y * _radius, 0); ;
+			_vertices[i] = new Vector3(x * _innerRadius, y * _innerRadius, 0);
+			_vertices[i + 1] = new Vector3(x * _radius, y * _radius, 0);
 			_colors[i] = color;
 			_colors[i + 1] = color;
 			angle += angleStep;
