@@ -414,7 +414,7 @@ public class GameLogic : MonoBehaviour
         {
             // The second set starts far ahead at z 999. The quads then stack along z with the same
             // 12-unit spacing to form a tunnel.
-            GameObject quad = (GameObject)Instantiate(FlipQuadPrefab, new Vector3(0, 0, 999), Quaternion.Euler(0, 0, 0));
+            GameObject quad = (GameObject)Instantiate(FlipQuadPrefab, new Vector3(0, 0, 999), Quaternion.identity);
             quad.gameObject.transform.localScale = Vector3.one * 500;
 
             iTween.ColorTo(quad, iTween.Hash("color", new Color(0, 1, 0, 0.1f), "time", 2, "delay", 7.5f + delay));
@@ -452,7 +452,7 @@ public class GameLogic : MonoBehaviour
         }
         for (int i = 0; i < num; i++)
         {
-            GameObject quad = (GameObject)Instantiate(FlipQuadPrefab, new Vector3(0, 0, 999), Quaternion.Euler(0, 0, 0));
+            GameObject quad = (GameObject)Instantiate(FlipQuadPrefab, new Vector3(0, 0, 999), Quaternion.identity);
             quad.gameObject.transform.localScale = Vector3.one * 500;
 
             iTween.ColorTo(quad, iTween.Hash("color", new Color(0, 1, 0, 0.1f), "time", 2, "delay", 3.5f + delay));
@@ -552,7 +552,7 @@ public class GameLogic : MonoBehaviour
 
             // This zero-length scale with a 1.15 s delay works as a timer. It hides the display
             // after the 1 s red fade and then calls TransitionToNodeUI.
-            iTween.ScaleTo(PuzzleDisplay, iTween.Hash("scale", new Vector3(0, 0, 0), "time", 0, "delay", 1.15f,
+            iTween.ScaleTo(PuzzleDisplay, iTween.Hash("scale", Vector3.zero, "time", 0, "delay", 1.15f,
                                                         "oncomplete", "TransitionToNodeUI", "oncompletetarget", gameObject));
             iTween.ColorTo(PuzzleDisplay, iTween.Hash("color", new Color(1, 0, 0, 0), "time", 1f, "delay", 0.1f));
             currentNode.Capture();
@@ -754,7 +754,7 @@ public class GameLogic : MonoBehaviour
                     if (spawnpoint.y < -(distance * 0.15f) || spawnpoint.y > distance * 0.3f)
                         foundSpot = false;
 
-                    if (Vector3.Angle(new Vector3(0, 0, 1), new Vector3(spawnpoint.x, 0, spawnpoint.z)) > 70)
+                    if (Vector3.Angle(Vector3.forward, new Vector3(spawnpoint.x, 0, spawnpoint.z)) > 70)
                         foundSpot = false;
                 }
 
@@ -784,7 +784,7 @@ public class GameLogic : MonoBehaviour
 
                     node.level = level;
 
-                    nodeobj.transform.localScale = new Vector3(1, 1, 1);
+                    nodeobj.transform.localScale = Vector3.one;
                     node.myScale = 1;
 
                 }
@@ -963,35 +963,35 @@ public class GameLogic : MonoBehaviour
         var nodeobj = (GameObject)Instantiate(node1Prefab, new Vector3(-6, -2.5f, 60), Quaternion.Euler(0, 180, 0));
         var node = nodeobj.GetComponent<Node>();
         node.level = 1;
-        nodeobj.transform.localScale = new Vector3(1, 1, 1);
+        nodeobj.transform.localScale = Vector3.one;
         node.tutorialSampleNode = true;
 
         // Sample Node
         nodeobj = (GameObject)Instantiate(node1Prefab, new Vector3(6, -2.5f, 60), Quaternion.Euler(0, 180, 0));
         node = nodeobj.GetComponent<Node>();
         node.level = 1;
-        nodeobj.transform.localScale = new Vector3(1, 1, 1);
+        nodeobj.transform.localScale = Vector3.one;
         node.tutorialSampleNode = true;
 
         // $$$$ node
         nodeobj = (GameObject)Instantiate(node1Prefab, new Vector3(-12, -15, 60), Quaternion.Euler(0, 180, 0));
         node = nodeobj.GetComponent<Node>();
         node.level = 1;
-        nodeobj.transform.localScale = new Vector3(1, 1, 1);
+        nodeobj.transform.localScale = Vector3.one;
         node.tutorialMoneyNode = true;
 
         // Sample node
         nodeobj = (GameObject)Instantiate(node1Prefab, new Vector3(12, -15, 60), Quaternion.Euler(0, 180, 0));
         node = nodeobj.GetComponent<Node>();
         node.level = 1;
-        nodeobj.transform.localScale = new Vector3(1, 1, 1);
+        nodeobj.transform.localScale = Vector3.one;
         node.tutorialSampleNode = true;
 
         // Sample node
         nodeobj = (GameObject)Instantiate(node1Prefab, new Vector3(0, -15, 60), Quaternion.Euler(0, 180, 0));
         node = nodeobj.GetComponent<Node>();
         node.level = 1;
-        nodeobj.transform.localScale = new Vector3(1, 1, 1);
+        nodeobj.transform.localScale = Vector3.one;
         node.tutorialSampleNode = true;
 
         // The sample nodes sit 12 units apart, within the 20-unit link reach, so SetupLinks joins

@@ -30,7 +30,7 @@ public class Line : GeometricPrimitive
 
         mesh.uv = new Vector2[] 
         {
-            new Vector2(0, 0) + uvOffset, 
+            Vector2.zero + uvOffset, 
             new Vector2(uvTiling.x, 0) + uvOffset,
             uvTiling + uvOffset,
             new Vector2(0, uvTiling.y) + uvOffset

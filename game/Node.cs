@@ -188,7 +188,7 @@ public class Node : MonoBehaviour
 			tempcol = new Color (.15f, 1, .15f, 1);
 		}
 		if (level >= 4) {
-			tempcol = new Color (.0f, 1f, .0f, 1);
+			tempcol = Color.green;
 		}
 		myColor = tempcol;
 		
@@ -581,8 +581,8 @@ public class Node : MonoBehaviour
 	
 	public void PlayerStartsLeaving ()
 	{
-		iTween.ScaleTo (logic.PuzzleDisplay, iTween.Hash ("scale", new Vector3 (0, 0, 0), "time", 1.5f));
-		iTween.ColorTo (logic.PuzzleDisplay, iTween.Hash ("color", new Color (0f, 0f, 0f, 0f), "time", .5f));
+		iTween.ScaleTo (logic.PuzzleDisplay, iTween.Hash ("scale", Vector3.zero, "time", 1.5f));
+		iTween.ColorTo (logic.PuzzleDisplay, iTween.Hash ("color", Color.clear, "time", .5f));
 		
 		logic.nodeUI.Deactivate (true);
 		

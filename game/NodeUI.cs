@@ -606,7 +606,7 @@ public class NodeUI : MonoBehaviour {
 		iTween.ColorTo(blob, iTween.Hash("color", Color.clear, "time", 0.5f, "delay", 2.5f + delay));
 		// interruptable turns off when the notice starts shrinking, so Forward/Back only
 		// interrupts while the notice is fully shown.
-		iTween.ScaleTo(NewHackNote.gameObject, iTween.Hash("scale", new Vector3(0f,0f,0f), "time",0.5f, "delay",1.5f + delay, "onstart","InterruptableOff", "onstarttarget", gameObject));
+		iTween.ScaleTo(NewHackNote.gameObject, iTween.Hash("scale", Vector3.zero, "time",0.5f, "delay",1.5f + delay, "onstart","InterruptableOff", "onstarttarget", gameObject));
 		player.PlayerAudio.ScaleOut.PlayDelayed(1.5f + delay);
 	}
 	
@@ -629,7 +629,7 @@ public class NodeUI : MonoBehaviour {
 		player.PlayerAudio.ScaleIn.PlayDelayed(delay);
 		iTween.MoveTo(blob, iTween.Hash("position", blobEnd, "time",1.5f, "delay", 0.75f + delay, "easetype", iTween.EaseType.easeOutQuad));
 		iTween.ScaleTo(blob, iTween.Hash("scale", Vector3.zero, "time", 0.5f, "delay", 2.5f + delay, "oncomplete", "Suicide"));
-		iTween.ScaleTo(NewHackNote.gameObject, iTween.Hash("scale", new Vector3(0f,0f,0f), "time",0.5f, "delay",1.5f + delay, "onstart","InterruptableOff", "onstarttarget", gameObject));
+		iTween.ScaleTo(NewHackNote.gameObject, iTween.Hash("scale", Vector3.zero, "time",0.5f, "delay",1.5f + delay, "onstart","InterruptableOff", "onstarttarget", gameObject));
 		player.PlayerAudio.ScaleOut.PlayDelayed(1.5f + delay);
 	}
 

@@ -78,7 +78,7 @@ public class Quad : GeometricPrimitive
 
         // With zero offset the UVs run from (0,0) to uvTiling; a tiling of (2,1) repeats the
         // texture twice across the width.
-        _uv[TOP_LEFT_ID] = new Vector2(0, 0) + uvOffset;
+        _uv[TOP_LEFT_ID] = Vector2.zero + uvOffset;
         _uv[TOP_RIGHT_ID] = new Vector2(uvTiling.x, 0) + uvOffset;
         _uv[BOTTOM_RIGHT_ID] = uvTiling + uvOffset;
         _uv[BOTTOM_LEFT_ID] = new Vector2(0, uvTiling.y) + uvOffset;
