@@ -16,7 +16,7 @@ public class Virus : MonoBehaviour
 		// X turns at 600 degrees per second and Y at 300.
 		gameObject.transform.rotation = Quaternion.Euler(angle * 2, angle * 1, 0);
 		// Volume is twice the x scale, so any scale of 0.5 or more plays at full volume.
-		audio.volume = base.transform.localScale.x * 2;
+		audio.volume = transform.localScale.x * 2;
 	}
 	
 	public void Suicide()
